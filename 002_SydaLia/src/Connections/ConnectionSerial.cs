@@ -1015,7 +1015,7 @@ namespace SydaLia.Connections
 		
 			while (count > 0) {
 				count--;
-				if (protocol.securityReceived != Protocol.SECURITY.NO_SECURITY) {
+				if (protocol.securityReceived != Protocol.SECURITY.NONE) {
                     //Final disponible value
 					break;
 				}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SydaLia.Parameters;
-using SydaLia.Producer;
 using SydaLia.Properties;
 
 

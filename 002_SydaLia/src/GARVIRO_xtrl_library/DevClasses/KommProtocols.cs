@@ -158,6 +158,18 @@ namespace SydaLia
             {
                 return string.Empty;
             }
+            public override string GetChainCommand(string[] commandName, bool isGet)
+            {
+                return string.Empty;
+            }
+            public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet)
+            {
+                return string.Empty;
+            }
+            public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet, int kid)
+            {
+                return string.Empty;
+            }
             public override string GetCommandResponse(string commandName, bool isGet)
             {
                 if (isGet)
@@ -295,6 +307,21 @@ namespace SydaLia
                 throw new Exception("Not implemented!");
             }
             public override string GetCommandResponse(string commandName, bool isGet)
+            {
+                throw new Exception("Not implemented!");
+            }
+
+            public override string GetChainCommand(string[] commandName, bool isGet)
+            {
+                throw new Exception("Not implemented!");
+            }
+
+            public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet)
+            {
+                throw new Exception("Not implemented!");
+            }
+
+            public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet, int kid)
             {
                 throw new Exception("Not implemented!");
             }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using SydaLia;
-using SydaLia.Logging;
 using SydaLia.XmlDevice;
 using System.Text.RegularExpressions;
 
@@ -94,6 +93,11 @@ namespace SydaLia.Protocols
             cmd += "\r";
 
             return cmd;
+        }
+
+        public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet, int kid)
+        {
+            throw new NotImplementedException();
         }
 
         //#QUERYparam1,param2,param3...\r

@@ -511,7 +511,7 @@ namespace SydaLia.Connections
 
                             if (protocol is Protocol3000)
                             {
-                                ushort? ackId = ((Protocol3000)protocol).GetSentPacketAcknowledgedId(_answer);
+                                int? ackId = ((Protocol3000)protocol).GetSentPacketAcknowledgedId(_answer);
                                 int expectedId = packetPosition % (int)Math.Pow(2, 16);
                                 if (ackId.HasValue && ackId.Value!=expectedId)
                                 {
@@ -774,7 +774,7 @@ namespace SydaLia.Connections
             while (retries > 0)
             {
                 retries--;
-                if (protocol.securityReceived != Protocol.SECURITY.NO_RECEIVED ) 
+                if (protocol.securityReceived != Protocol.SECURITY.NONE ) 
                 {                 
                     break;
                 }

@@ -479,6 +479,89 @@ namespace SydaLia.Connections
             }
         }
 
+        public override string SendEDIDFileWaitResponse(byte[] data)
+        {
+            try
+            {
+                int currentPosition = 0;
+                int packetPosition = 0;
+                fillAnswer = true;
+
+                while (currentPosition < data.Length)
+                {
+                    if (cancelFileSend)
+                        break;
+
+                    _answer = new byte[0];
+                    packetPosition++;
+                    int packetDataLength = Math.Min(_packetSize, data.Length - currentPosition);
+                    byte[] packet = new byte[packetDataLength + 6];
+
+                    packet[0] = (byte)(packetPosition / 256);
+                    packet[1] = (byte)(packetPosition % 256);
+                    byte[] len = BitConverter.GetBytes(packetDataLength + 2);
+                    packet[2] = len[1];
+                    packet[3] = len[0];
+                    Array.Copy(data, currentPosition, packet, 4, packetDataLength);
+
+                    Send(packet);
+                    currentPosition += packetDataLength;
+
+                    DateTime time = DateTime.Now.AddSeconds(tcpParams.ResponseWaitInSeconds);
+                    while (_answer.Length == 0 && time > DateTime.Now)
+                        Thread.Sleep(100);
+
+                    if (_answer.Length == 0)
+                    {
+                        Console.WriteLine("TCP Response Time Out");
+                        fillAnswer = false;
+                        return "Time Out";
+                    }
+                    string str = Encoding.ASCII.GetString(_answer).ToUpper();
+                    if (str.Contains("ERR"))
+                    {
+                        fillAnswer = false;
+                        return str;
+                    }
+                    callFilePacketWasSend(packetPosition, data.Length / (_packetSize + 6), null);
+                }
+                fillAnswer = false;
+                return Encoding.ASCII.GetString(_answer);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+            fillAnswer = false;
+            return string.Empty;
+        }
+
+        public override string Read()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void ReceiveData()
+        {
+            throw new NotSupportedException();
+        }
+
+        // Collects len bytes of what the stream receives, for 2 seconds at most
+        public override byte[] ReadBytes(int len)
+        {
+            byte[] bytes = new byte[len];
+            isReadingBytes = true;
+            _answer = new byte[0];
+            protocol.data_type = Protocol.DATA_TYPE.READ_BYTES;
+            DateTime time = DateTime.Now.AddSeconds(2);
+            while (_answer.Length < len && time > DateTime.Now)
+                Thread.Sleep(10);
+            Array.Copy(_answer, bytes, Math.Min(len, _answer.Length));
+            protocol.data_type = Protocol.DATA_TYPE.READ_LINE;
+            isReadingBytes = false;
+            return bytes;
+        }
+
         public override byte[] ReadBytesASCII(int len)
         {
             return ReadBytes(len);
@@ -542,7 +625,7 @@ namespace SydaLia.Connections
             // Check if the request was received.
             for (int i = 0; i < 5; i++)
             {
-                if (protocol.securityReceived != Protocol.SECURITY.NOT_RESPONSE)
+                if (protocol.securityReceived != Protocol.SECURITY.NONE)
                     break;
                 Thread.Sleep(500);
             }

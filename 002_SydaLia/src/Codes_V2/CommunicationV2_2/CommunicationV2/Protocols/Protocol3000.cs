@@ -30,9 +30,9 @@ namespace SydaLia.Protocols
             data_type = DATA_TYPE.READ_LINE;
             byteLenght = 0;
             if (updated)
-                initProtocol(SydaLia.Protocol.ProtocolName.P3K);
+                initProtocol(SydaLia.Protocols.ProtocolName.P3K);
             else
-                initProtocol(SydaLia.Protocol.ProtocolName.P3000);
+                initProtocol(SydaLia.Protocols.ProtocolName.P3000);
         }
 
         private Stack<StringBuilder> stackMsg = new Stack<StringBuilder>();
@@ -82,6 +82,31 @@ namespace SydaLia.Protocols
                     param = param.Substring(0, param.Length - 1);
                 }
                 msg += base.xmlParser.GetCommand(commandName[i], isGet, true);
+                if (param != "")
+                    msg += " " + param;
+                msg += "|";
+            }
+            msg += "\r";
+            return msg;
+        }
+
+        /// <summary>
+        /// Get Chain Command, every command with its id
+        /// For Get Command set paramaters as null
+        /// </summary>
+        public override string GetChainCommand(string[] commandName, string[][] parameterList, bool isGet, int kid)
+        {
+            string msg = "#";
+            for (int i = 0; i < commandName.Length; i++)
+            {
+                string param = "";
+                if (parameterList[i] != null)
+                {
+                    for (int j = 0; j < parameterList[i].Length; j++)
+                        param += parameterList[i][j] + ",";
+                    param = param.Substring(0, param.Length - 1);
+                }
+                msg += kid + "@" + base.xmlParser.GetCommand(commandName[i], isGet, true);
                 if (param != "")
                     msg += " " + param;
                 msg += "|";
