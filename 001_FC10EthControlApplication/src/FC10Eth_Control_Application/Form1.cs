@@ -85,7 +85,7 @@ namespace FC10Eth_Control_Application
 
     private void _FC10EthController_deviceStatusChanged(string ipAddr, Status status)
     {
-      if (status == Status.MAX_CONNECTION)
+      if (status == Status.NO_FREE_UDP_SOCKETS)
       {
         this.BeginInvoke(new Action(() => 
         {
@@ -718,7 +718,8 @@ namespace FC10Eth_Control_Application
     private void settingsToolStripMenuItem_Click(object sender, EventArgs e)
     {
       SettingsDlg settings = new SettingsDlg();
-      settings.ShowDialog(this);
+      if (settings.ShowDialog(this) == DialogResult.OK)
+        _FC10EthController.BroadcastIP = Properties.Settings.Default.broadcastAddress;
     }
 
     private void displayStatusMessage(int selectedIndex)
@@ -738,7 +739,7 @@ namespace FC10Eth_Control_Application
       {
         message(true, "No respose from device", ", waiting...");
       }
-      else if (devInfo.DeviceStatus == Status.MAX_CONNECTION)
+      else if (devInfo.DeviceStatus == Status.NO_FREE_UDP_SOCKETS)
       {
         message(true, "Maximum number of connection excided", ", waiting for a free socket...");
       }

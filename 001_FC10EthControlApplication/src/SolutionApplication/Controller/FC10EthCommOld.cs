@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using SydaLia;
 using SydaLia.Connections;
-using SydaLia.Protocols.ProtocolRawData;
+using static SydaLia.Protocols.ProtocolRawData;
 using Timer = System.Timers.Timer;
 
 namespace FC10Eth_Control_Application.Controller
@@ -20,7 +20,7 @@ namespace FC10Eth_Control_Application.Controller
         private const int data_size = 53;
         private const int crlf_size = 2;
 
-        private SydaLia.DeviceSensor devSensor;
+        private DeviceSensor devSensor;
         private bool deviceUpdatedMessageRecieved;
         private bool deviceInfoMessageRecieved;
 
@@ -210,9 +210,9 @@ namespace FC10Eth_Control_Application.Controller
         #region C-tor,D-tor
         public FC10EthCommOld()
         {
-            this.devSensor = new SydaLia.DeviceSensor(SENSE_REQUEST_INTERVAL, SENSE_MAX_SILENSE);
-            this.devSensor.deviceNotResponding += new SydaLia.DeviceSensor.deviceNotRespondingHandler(devSensor_deviceNotResponding);
-            this.devSensor.deviceRespondingAgain += new SydaLia.DeviceSensor.deviceRespondingAgainHandler(devSensor_deviceRespondingAgain);
+            this.devSensor = new DeviceSensor(SENSE_REQUEST_INTERVAL, SENSE_MAX_SILENSE);
+            this.devSensor.deviceNotResponding += new DeviceSensor.deviceNotRespondingHandler(devSensor_deviceNotResponding);
+            this.devSensor.deviceRespondingAgain += new DeviceSensor.deviceRespondingAgainHandler(devSensor_deviceRespondingAgain);
         }
         private void devSensor_deviceRespondingAgain(string ipAddr, Connection connection)
         {

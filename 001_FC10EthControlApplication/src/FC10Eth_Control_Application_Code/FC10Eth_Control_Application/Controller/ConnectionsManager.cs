@@ -57,7 +57,7 @@ namespace FC10Eth_Control_Application.Controller
         }
 
         //Add a new UDP Connection to the dictionary (List) of connections
-        public void AddNewConnection(CONNECTION_TYPE connType, string ipAddr, EventHandler rcvDataHandler, bool isBroadcast)
+        public void AddNewConnection(CONNECTION_TYPE connType, string ipAddr, EventHandler rcvDataHandler, bool isBroadcast = false)
         {
             ipAddr = ipAddr.Trim();
             Connection con;
@@ -73,7 +73,7 @@ namespace FC10Eth_Control_Application.Controller
                 if (connType == CONNECTION_TYPE.RAW)
                 {
                     protocol = new ProtocolRawData();
-                    protocol.data_type = SydaLia.Protocols.Protocol.DATA_TYPE.HEXA_DECIMAL;
+                    protocol.data_type = SydaLia.Protocols.Protocol.DATA_TYPE.READ_BYTES;
                     if (rcvDataHandler != null)
                         ((ProtocolRawData)protocol).dataReceivedWithID += new EventHandler<ProtocolRawData.DataRecievedWithIDEventArgs>(rcvDataHandler);
                     Console.WriteLine("AddNewConnection:  ((ProtocolRawData)protocol).dataReceivedWithID += new EventHandler<ProtocolRawData.DataRecievedWithIDEventArgs>(rcvDataHandler);");
@@ -84,7 +84,7 @@ namespace FC10Eth_Control_Application.Controller
                 else if (connType == CONNECTION_TYPE.P3K)
                 {
                     protocol = new Protocol3000(false);
-                    protocol.data_type = Protocol.DATA_TYPE.ASCII;
+                    protocol.data_type = Protocol.DATA_TYPE.READ_LINE;
                     ((Protocol3000)protocol).dataReceivedWithID += new EventHandler<Protocol3000.DataRecievedWithIDEventArgs>(rcvDataHandler);
                     Console.WriteLine("AddNewConnection:   ((Protocol3000)protocol).dataReceivedWithID += new EventHandler<Protocol3000.DataRecievedWithIDEventArgs>(rcvDataHandler);");
 
@@ -92,7 +92,7 @@ namespace FC10Eth_Control_Application.Controller
                     ((Protocol3000)protocol).IDforRecieveDataHandler = ipAddr; // Device IP address
                 }
                 parms.hasReceiveThread = true;
-                parms.connection_type = SydaLia.Parameters.CONNECTION_TYPE.UDPP3K;
+                parms.connection_type = SydaLia.Parameters.CONNECTION_TYPE.UDP;
                 parms.ipAddress = IPAddress.Parse(ipAddr);
 
                 connection.addConnectionParams(parms);

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using KControls;
 using SydaLia;
-using KDialogs;
 using System.Windows.Forms;
 using SydaLia.Connections;
-using SydaLia.Connections.TCPConnections;
 using System.Net;
 using SydaLia.Protocols;
 using System.Timers;
@@ -142,7 +139,7 @@ namespace FC10Eth_Control_Application.Controller
 
             string[] data = eventArgs.data;
             string type = eventArgs.type;
-            string response_kid = eventArgs.kid;
+            int response_kid = eventArgs.kid;
             string response_id = eventArgs.id;
 
             if (data == null || data.Length == 0)
