@@ -32,6 +32,7 @@ namespace FC10Eth_Control_Application
     private Dictionary<string, DeviceInfo> foundDevices = new Dictionary<string, DeviceInfo>();
     private Dictionary<string, int> ipToListIndex = new Dictionary<string, int>();   //key - IP address, value - index in the list
     private Dictionary<int, string> listIndexToIP = new Dictionary<int, string>();
+    private Dictionary<string, DeviceInfo> editedDevices = new Dictionary<string, DeviceInfo>();   //edits not uploaded yet, by IP address
 
     private int previuslySelectedItem;  //determines which device is selected in the list
 
@@ -257,6 +258,7 @@ namespace FC10Eth_Control_Application
     {
       string ipOld = devInfoOld.IP.ToString();
       string ipNew = devInfoNew.IP.ToString();
+      editedDevices.Remove(ipOld);
       if (ipOld != ipNew)
       {
         foundDevices.Remove(ipOld);
@@ -279,6 +281,7 @@ namespace FC10Eth_Control_Application
     {
       this.previuslySelectedItem = 0;
       this.foundDevices = foundDevices;
+      this.editedDevices.Clear();
 
       this.BeginInvoke(new Action(() => 
       {
@@ -501,12 +504,13 @@ namespace FC10Eth_Control_Application
     {
       if (index != previuslySelectedItem)
       {
-        saveDeviceInfo(previuslySelectedItem);
+        editedDevices[listIndexToIP[previuslySelectedItem]] = saveDeviceInfo(previuslySelectedItem);
         previuslySelectedItem = index;
       }
 
       lstDevices.selectInput(index);
-      fillDeviceInfo(foundDevices[listIndexToIP[index]]);
+      DeviceInfo edited;
+      fillDeviceInfo(editedDevices.TryGetValue(listIndexToIP[index], out edited) ? edited : foundDevices[listIndexToIP[index]]);
     }
 
     private void clearFields()

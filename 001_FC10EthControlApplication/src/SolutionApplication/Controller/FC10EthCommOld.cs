@@ -385,7 +385,7 @@ namespace FC10Eth_Control_Application.Controller
             byte[] setCmdBytes = Utils.StringToByteArray("wda ");
             byte[] updatedDeviceBytes = this.SerializeMessage(updatedDevice);
             Buffer.BlockCopy(setCmdBytes, 0, setCmd, 0, prefix_size);
-            Buffer.BlockCopy(updatedDeviceBytes, 0, setCmd, 3, data_size);
+            Buffer.BlockCopy(updatedDeviceBytes, 0, setCmd, prefix_size, data_size);
 
             deviceUpdatedMessageRecieved = false;
 
