@@ -274,6 +274,8 @@ namespace FC10EthDevice
         protected override IEnumerable<byte[]> Answer(byte[] request, IPEndPoint from, bool fromClient, ref IPAddress moveTo)
         {
             List<string> lines = new List<string>();
+            if (request.Length == 0 || request[0] != '#')
+                return lines.Select(l => new byte[0]);
             if (fromClient && !TakeClient(from))
                 lines.Add("ERR 017," + Address + ",FC-10-ETH");
             else
