@@ -24,6 +24,7 @@ namespace FC10EthControlApplication.Tests
             UiThread.Field<KButton>(form, "btnSearchForDevices").PerformClick();
             UiThread.PumpUntil(() => UiThread.Field<Panel>(form, "panelNormalScreen").Visible
                 && !UiThread.Field<KButton>(form, "btnSearchForDevices").Visible);
+            UiThread.Pump(300);
             return form;
         }
 
@@ -171,7 +172,7 @@ namespace FC10EthControlApplication.Tests
             {
                 using (FrmMain form = MainWindow.SearchedForm())
                 {
-                    Assert.True(UiThread.Field<Panel>(form, "panelNothingFound").Visible);
+                    UiThread.PumpUntil(() => UiThread.Field<Panel>(form, "panelNothingFound").Visible);
                     bool opened = false;
                     UiThread.WhenOpen<SettingsDlg>(dialog =>
                     {

@@ -45,8 +45,10 @@ namespace SydaLia.Tests
                 Connection connection = Peer.Open("tcp", peer);
                 connection.Send("#\r");
                 peer.Next();
+                System.Threading.Tasks.Task<byte[]> read = System.Threading.Tasks.Task.Run(() => connection.ReadBytesASCII(4));
+                System.Threading.Thread.Sleep(300);
                 peer.Send(new byte[] { 1, 2, 3, 4, 5 });
-                Assert.Equal(new byte[] { 1, 2, 3, 4 }, connection.ReadBytesASCII(4));
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, read.Result);
                 connection.Disconnect();
             }
         }

@@ -58,13 +58,13 @@ namespace SydaLia.Tests
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        // Answers as a Protocol 3000 device: handshake, MODEL, NAME and SECUR.
+        // Answers as a Protocol 3000 device: handshake, MODEL, NAME, VERSION and SECUR.
         public static string Answer(string request)
         {
             request = request.TrimStart('8', '\u0080', '\u0083', '\u0081').Trim();
             if (request == "#")
                 return "~01@ OK\r\n";
-            Dictionary<string, string> values = new Dictionary<string, string> { { "MODEL", "FC-10ETH" }, { "NAME", "Desk" }, { "SECUR", "ON" } };
+            Dictionary<string, string> values = new Dictionary<string, string> { { "MODEL", "FC-10ETH" }, { "NAME", "Desk" }, { "VERSION", "1.12" }, { "SECUR", "ON" } };
             string name = request.TrimStart('#').Split(' ', '|')[0].TrimEnd('?');
             return values.ContainsKey(name) ? "~01@" + name + " " + values[name] + "\r\n" : null;
         }

@@ -138,7 +138,7 @@ namespace SydaLia.Protocols
         public override void parseData(string data)
         {
             if (data == "") return;
-            if (data.IndexOf("Z") == -1 && data.IndexOf("ERR") == -1) return;
+            if (data.IndexOf("Z") == -1 && data.IndexOf("Y") == -1 && data.IndexOf("ERR") == -1) return;
 
             if (data.IndexOf("Z") >= 0)
             {

@@ -31,9 +31,9 @@ namespace SydaLia.XmlDevice
             {
                 foreach (string dt in datas)
                 {
-                    parseData(dt);
+                    cmd = parseData(dt) ?? cmd;
                 }
-                return null;
+                return cmd;
             }
             Console.WriteLine("P3K["+data+"]");
 
@@ -287,7 +287,7 @@ namespace SydaLia.XmlDevice
                 }
                 else if (command.getParameters(cmdType)[indexOfFirstRepeatedParameter].Format.FormatType == "CONST")
                 {
-                    if(command.getParameters(cmdType)[indexOfFirstRepeatedParameter].Content != command.getParameters(cmdType)[indexOfFirstRepeatedParameter].Format.ConstValue)
+                    if(data[dataIndex] != command.getParameters(cmdType)[indexOfFirstRepeatedParameter].Format.ConstValue)
                     {
                         return false;
                     }

@@ -122,7 +122,7 @@ namespace SydaLia.Connections
 
         public void SendP3K1Command()
         {
-            this.Send(this.P3K1Command.getCommand());
+            this.Send(((Protocol3001)this.protocol).CmdComposer.getCommand());
         }
 
         public void SendCommand(string commandName, bool isGet)
