@@ -29,9 +29,9 @@ namespace SydaLia.KMessage
             {
                Console.WriteLine("SEND: " + str.TrimEnd('\r'));
                kMsgReceiverSenderHelper.strbuilder = new StringBuilder();
+               kMsgReceiverSenderHelper._mrEvnt.Reset();
                  connection.Send(str);
                Int32 nblines = 0;
-               kMsgReceiverSenderHelper._mrEvnt.Reset();
                if (!kMsgReceiverSenderHelper._mrEvnt.WaitOne(RECEPTION_TIMEOUT))
                {
                   Console.WriteLine("NO RESPONSE!!!");
