@@ -16,10 +16,10 @@ namespace FC10EthControlApplication.Tests
     // The unit jobs of the main window, its controller searching on 127.0.0.1.
     static class MainWindow
     {
-        public static FrmMain SearchedForm()
+        public static FrmMain SearchedForm(string broadcastAddress = "127.0.0.1")
         {
             FrmMain form = new FrmMain();
-            Controller(form).BroadcastIP = "127.0.0.1";
+            Controller(form).BroadcastIP = broadcastAddress;
             form.Show();
             UiThread.Field<KButton>(form, "btnSearchForDevices").PerformClick();
             UiThread.PumpUntil(() => UiThread.Field<Panel>(form, "panelNormalScreen").Visible
@@ -170,7 +170,7 @@ namespace FC10EthControlApplication.Tests
         {
             UiThread.Run(() =>
             {
-                using (FrmMain form = MainWindow.SearchedForm())
+                using (FrmMain form = MainWindow.SearchedForm("127.0.0.99"))
                 {
                     UiThread.PumpUntil(() => UiThread.Field<Panel>(form, "panelNothingFound").Visible);
                     bool opened = false;
