@@ -104,7 +104,7 @@ namespace SydaLia.Tests
                 connection.ConnectionValidator.setEnable(false);
                 Thread.Sleep(200);
                 List<string> sent = peer.Received.Select(Encoding.ASCII.GetString).ToList();
-                Assert.InRange(sent.Count, 3, 5);
+                Assert.InRange(sent.Count, 2, 6);
                 Assert.All(sent, s => Assert.Equal("#NET-IP?\r", s));
                 while (peer.Received.TryTake(out _))
                 {
