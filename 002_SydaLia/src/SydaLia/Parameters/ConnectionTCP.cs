@@ -550,7 +550,6 @@ namespace SydaLia.Connections
         public override byte[] ReadBytes(int len)
         {
             byte[] bytes = new byte[len];
-            isReadingBytes = true;
             _answer = new byte[0];
             protocol.data_type = Protocol.DATA_TYPE.READ_BYTES;
             DateTime time = DateTime.Now.AddSeconds(2);
@@ -558,7 +557,6 @@ namespace SydaLia.Connections
                 Thread.Sleep(10);
             Array.Copy(_answer, bytes, Math.Min(len, _answer.Length));
             protocol.data_type = Protocol.DATA_TYPE.READ_LINE;
-            isReadingBytes = false;
             return bytes;
         }
 
