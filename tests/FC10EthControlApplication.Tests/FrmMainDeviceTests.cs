@@ -57,7 +57,7 @@ namespace FC10EthControlApplication.Tests
     public class FrmMainDeviceTests : IClassFixture<Units>
     {
         [Fact]
-        public void SelectingAnotherUnitShowsItsSettingsAndKeepsTheEditsOfTheOneBefore()
+        public void SelectingAnotherUnitShowsItsSettingsAndCurrentStatusAndKeepsTheEditsOfTheOneBefore()
         {
             UiThread.Run(() =>
             {
@@ -74,9 +74,13 @@ namespace FC10EthControlApplication.Tests
                     Assert.Equal("Room4", UiThread.Field<KEdit>(form, "txtDeviceName").EditText);
                     Assert.True(UiThread.Field<Panel>(form, "panelDeviceName").Visible);
                     Assert.Equal("5000", port1.EditText);
+                    UiThread.Call(form, "_FC10EthController_deviceStatusChanged", "127.0.0.2", Status.NOT_RESPONDING);
+                    UiThread.PumpUntil(() => MainWindow.Devices(form)["127.0.0.2"].DeviceStatus == Status.NOT_RESPONDING);
 
                     MainWindow.Select(form, "127.0.0.2");
                     Assert.Equal("4321", port1.EditText);
+                    Assert.Contains("No respose from device", UiThread.Field<RichTextBox>(form, "richTextBox1").Text);
+                    Assert.True(UiThread.Field<Panel>(form, "panelMessage").Visible);
                 }
             });
         }

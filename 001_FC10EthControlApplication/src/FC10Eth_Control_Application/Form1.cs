@@ -511,6 +511,7 @@ namespace FC10Eth_Control_Application
       lstDevices.selectInput(index);
       DeviceInfo edited;
       fillDeviceInfo(editedDevices.TryGetValue(listIndexToIP[index], out edited) ? edited : foundDevices[listIndexToIP[index]]);
+      displayStatusMessage(index);
     }
 
     private void clearFields()
