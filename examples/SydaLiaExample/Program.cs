@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using SydaLia.Connections;
 using SydaLia.Parameters;
 using SydaLia.Protocols;
@@ -37,16 +38,30 @@ namespace SydaLiaExample
             int number;
             if (spec.Length != 3 || !int.TryParse(spec[2], out number))
                 return null;
+            IPAddress host = null;
+            if (spec[0] == "udp" || spec[0] == "tcp")
+            {
+                // HOST is a name or a numeric address
+                try
+                {
+                    host = Dns.GetHostAddresses(spec[1]).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+                }
+                catch (SocketException)
+                {
+                }
+                if (host == null)
+                    return null;
+            }
             if (spec[0] == "udp")
             {
                 ConnectionUDP udp = new ConnectionUDP { AutoAssignLocalPort = true };
-                udp.addConnectionParams(new ConnectionParamsUDP { ipAddress = IPAddress.Parse(spec[1]), port = number, connection_type = CONNECTION_TYPE.UDP });
+                udp.addConnectionParams(new ConnectionParamsUDP { ipAddress = host, port = number, connection_type = CONNECTION_TYPE.UDP });
                 return udp;
             }
             if (spec[0] == "tcp")
             {
                 ConnectionTCP tcp = new ConnectionTCP();
-                tcp.addConnectionParams(new ConnectionParamsTCP { ipAddress = IPAddress.Parse(spec[1]), port = number, connection_type = CONNECTION_TYPE.TCP });
+                tcp.addConnectionParams(new ConnectionParamsTCP { ipAddress = host, port = number, connection_type = CONNECTION_TYPE.TCP });
                 return tcp;
             }
             if (spec[0] == "serial")

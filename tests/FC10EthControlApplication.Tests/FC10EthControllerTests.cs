@@ -136,6 +136,43 @@ namespace FC10EthControlApplication.Tests
     }
 
     [Collection("FC-10ETH")]
+    public class DeviceInfoTests : IClassFixture<Units>
+    {
+        private readonly Units units;
+
+        public DeviceInfoTests(Units units)
+        {
+            this.units = units;
+        }
+
+        [Fact]
+        public void InfoAskedAgainComesFromTheUnitAskedAndKeepsItListedOnce()
+        {
+            FC10EthController controller = new FC10EthController("127.0.0.1");
+            Jobs.Search(controller);
+            Thread.Sleep(300);
+            units.Say("stop 127.0.0.3");
+            try
+            {
+                controller.GetDeviceInfoFromIP("127.0.0.4");
+                FC10EthCommOld v1 = UiThread.Field<FC10EthCommOld>(controller, "oldDevicesController");
+                System.Threading.Tasks.Task<DeviceInfo?> silent = System.Threading.Tasks.Task.Run(() => v1.GetDeviceInfo("127.0.0.3"));
+                Thread.Sleep(300);
+                v1.RequestDeviceInfo("127.0.0.2");
+                Assert.Null(silent.Result);
+
+                List<string> v2Units = UiThread.Field<List<string>>(UiThread.Field<FC10EthCommNew>(controller, "newDevicesController"), "FC10EthIPaddresses");
+                Assert.Equal(1, v2Units.Count(ip => ip == "127.0.0.4"));
+            }
+            finally
+            {
+                controller.CloseAllConnections();
+                units.Say("start 127.0.0.3");
+            }
+        }
+    }
+
+    [Collection("FC-10ETH")]
     public class DeviceSensorTests : IClassFixture<Units>
     {
         private readonly Units units;

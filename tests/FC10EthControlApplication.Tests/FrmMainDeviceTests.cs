@@ -111,6 +111,74 @@ namespace FC10EthControlApplication.Tests
         }
 
         [Fact]
+        public void AnAddressThatIsNoneIsRefusedOnSwitchingAndUploadingAndTheUnitStaysSelected()
+        {
+            UiThread.Run(() =>
+            {
+                using (FrmMain form = MainWindow.SearchedForm())
+                {
+                    MainWindow.Select(form, "127.0.0.4");
+                    KEdit ip = UiThread.Field<KEdit>(form, "txtIP");
+                    ip.EditText = "300.0.0.4";
+                    List<string> shown = new List<string>();
+                    UiThread.WhenOpen<ConfirmDialog>(dialog =>
+                    {
+                        shown.Add(string.Join("\n", dialog.Controls.OfType<Label>().Select(l => l.Text)));
+                        dialog.Close();
+                    });
+                    MainWindow.Select(form, "127.0.0.2");
+                    Assert.Contains("Invalid IP address", shown.Single());
+                    Assert.Equal("300.0.0.4", ip.EditText);
+                    Assert.Equal("127.0.0.4", UiThread.Field<Dictionary<int, string>>(form, "listIndexToIP")[UiThread.Field<int>(form, "previuslySelectedItem")]);
+
+                    UiThread.WhenOpen<ConfirmDialog>(question =>
+                    {
+                        UiThread.WhenOpen<ConfirmDialog>(dialog =>
+                        {
+                            shown.Add(string.Join("\n", dialog.Controls.OfType<Label>().Select(l => l.Text)));
+                            dialog.Close();
+                        });
+                        question.DialogResult = DialogResult.OK;
+                    });
+                    UiThread.Call(form, "uploadToDeviceMenuItem_Click", null, EventArgs.Empty);
+                    Assert.Contains("Invalid IP address", shown.Last());
+                    Assert.True(UiThread.Field<KButton>(form, "btnUploadToDevice").ButtonEnabled);
+                }
+            });
+        }
+
+        [Fact]
+        public void UploadControlsStayOffWhileAnUploadRunsThoughAnotherUnitIsShown()
+        {
+            UiThread.Run(() =>
+            {
+                using (FrmMain form = MainWindow.SearchedForm())
+                {
+                    KButton upload = UiThread.Field<KButton>(form, "btnUploadToDevice");
+                    ToolStripMenuItem menu = UiThread.Field<ToolStripMenuItem>(form, "menuItemUploadConfiguration");
+                    MainWindow.Select(form, "127.0.0.3");
+                    UiThread.WhenOpen<ConfirmDialog>(question => question.DialogResult = DialogResult.OK);
+                    UiThread.Call(form, "uploadToDeviceMenuItem_Click", null, EventArgs.Empty);
+
+                    MainWindow.Select(form, "127.0.0.2");
+                    Assert.False(upload.ButtonEnabled);
+                    Assert.False(menu.Enabled);
+
+                    string shown = null;
+                    UiThread.WhenOpen<ConfirmDialog>(dialog =>
+                    {
+                        shown = string.Join("\n", dialog.Controls.OfType<Label>().Select(l => l.Text));
+                        dialog.Close();
+                    });
+                    UiThread.PumpUntil(() => shown != null);
+                    Assert.Contains("Setting were uploaded", shown);
+                    Assert.True(upload.ButtonEnabled);
+                    Assert.True(menu.Enabled);
+                }
+            });
+        }
+
+        [Fact]
         public void ClosingTheWindowClosesAllConnections()
         {
             UiThread.Run(() =>

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using SydaLia.Connections;
+using SydaLia.Parameters;
+using SydaLia.Protocols;
 using Xunit;
 
 namespace SydaLia.Tests
@@ -49,6 +53,43 @@ namespace SydaLia.Tests
                 System.Threading.Thread.Sleep(300);
                 peer.Send(new byte[] { 1, 2, 3, 4, 5 });
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, read.Result);
+                connection.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void UdpBoundToABusyForcedPortTakesAnotherAndStaysConnected()
+        {
+            using (Peer peer = new Peer("udp"))
+            using (UdpClient busy = new UdpClient(AddressFamily.InterNetwork) { ExclusiveAddressUse = true })
+            {
+                busy.Client.Bind(new IPEndPoint(IPAddress.Any, 0));
+                int busyPort = ((IPEndPoint)busy.Client.LocalEndPoint).Port;
+                ConnectionUDP connection = new ConnectionUDP { AutoAssignLocalPort = true, IsForceLocalPort = true, ForcedLocalPortValue = busyPort };
+                connection.addConnectionParams(new ConnectionParamsUDP { ipAddress = IPAddress.Loopback, port = peer.Port, ResponseWaitInSeconds = 2 });
+                connection.protocol = new Protocol3000();
+                connection.Connect();
+                Assert.True(connection.isConnected());
+                Assert.NotEqual(busyPort, connection.ForcedLocalPortValue);
+                Assert.True(connection.ping());
+                connection.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void SerialReadBytesGivesWhatArrivedAndATimedOutReadLeavesReceivingOn()
+        {
+            using (Peer peer = new Peer("serial") { Respond = r => "\u0001\u0002" })
+            {
+                Connection connection = Peer.Open("serial", peer);
+                System.Threading.Tasks.Task<byte[]> read = System.Threading.Tasks.Task.Run(() => connection.ReadBytes(4));
+                System.Threading.Thread.Sleep(300);
+                connection.Send("#\r");
+                Assert.Equal(new byte[] { 1, 2 }, read.Result);
+
+                Assert.ThrowsAny<TimeoutException>(() => connection.ReadBytes(4));
+                peer.Respond = r => Peer.Answer(Encoding.ASCII.GetString(r));
+                Assert.Equal("FC-10ETH", connection.SendCommandWaitResponse("MODEL_NAME", true).Trim());
                 connection.Disconnect();
             }
         }

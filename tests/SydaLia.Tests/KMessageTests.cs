@@ -73,6 +73,14 @@ namespace SydaLia.Tests
             error.ParseResponseMsg("~01@GEDID ERR 005\r\n");
             Assert.Equal("ERR 005", error.ErrorCode);
             Assert.Null(error.Edid);
+            error.ParseResponseMsg("~01@GEDID ERR 005");
+            Assert.Equal("ERR 005", error.ErrorCode);
+
+            foreach (AbstractKMsgResponse timedOut in new AbstractKMsgResponse[] { new GedidResponseKMsg(), new GedidResponseKMsg2() })
+            {
+                timedOut.ParseResponseMsg("Timeout");
+                Assert.Equal("Timeout", timedOut.ToString());
+            }
             Assert.False(GedidResponseKMsg.IsEdidValid(new byte[] { 0x00, 0xFF, 0x00, 0xFF, 0xFF, 0xFF }));
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using SydaLia.Connections;
@@ -32,11 +33,25 @@ namespace SydaLia.Tests
                 Assert.Equal("40", received.Single().ReplyParameters[0].Content);
                 connection.Disconnect();
 
+                protocol.CmdComposer.beginNewCommand("NAME");
+                Assert.Equal("#NAME \r", protocol.CmdComposer.getCommand());
                 Assert.Equal("#3@NAME Hall\r", protocol.CmdComposer.composeSingleParamCommand("NAME", "Hall", 3));
                 Assert.Equal(new[] { "#1@INPUT?\r", "#1@ROUTE?\r" }, protocol.CmdComposer.composeGroupOfQueries("VIDEO"));
                 Assert.Null(protocol.CmdComposer.composeGroupOfQueries("NONE"));
                 Assert.True(protocol.checkIfSetCommandExist("VOLUME"));
                 Assert.False(protocol.checkIfSetCommandExist("NAME"));
+            }
+        }
+
+        [Fact]
+        public void Protocol3001ReadsItsDeviceFileWhileAnotherProgramHasItOpenForReading()
+        {
+            using (new FileStream("test.xml", FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Protocol3001 protocol = new Protocol3001();
+                protocol.CmdComposer.beginNewCommand("VOLUME");
+                protocol.CmdComposer.setParamValue("level", "7");
+                Assert.Equal("#VOLUME 7\r", protocol.CmdComposer.getCommand());
             }
         }
 
@@ -82,6 +97,8 @@ namespace SydaLia.Tests
             Assert.Equal("#POWER ON\r", protocol.GetSetCommand("POWER", "ON"));
             Assert.Equal("#POWER? | POWER?\r", protocol.GetChainCommand(new[] { "POWER", "POWER" }, true));
             Assert.Equal("#POWER 1,2\r", protocol.GetChainCommand(new[] { "POWER" }, new[] { new[] { "1", "2" } }, false));
+            Assert.Equal("#POWER 1,2\r", protocol.GetCommand("POWER", new[] { "1", "2" }, false, true));
+            Assert.Equal("#3@POWER 1,2\r", protocol.GetCommand("POWER", new[] { "1", "2" }, false, true, 3));
             List<string> types = new List<string>();
             protocol.dataReceived += (data, type, kid) => types.Add(type + ":" + string.Join(",", data));
 
@@ -105,6 +122,7 @@ namespace SydaLia.Tests
             PLumensNative protocol = new PLumensNative();
             Assert.Equal("Y 1 0\r", protocol.GetCommand("POWER", true, true));
             Assert.Equal("X 1 1\r", protocol.GetSetCommand("POWER", "1"));
+            Assert.Equal("X 1 1\r", protocol.GetCommand("POWER", new[] { "1" }, false, true));
             List<string> types = new List<string>();
             protocol.dataReceived += (data, type, kid) => types.Add(type);
 

@@ -35,6 +35,7 @@ namespace FC10Eth_Control_Application
     private Dictionary<string, DeviceInfo> editedDevices = new Dictionary<string, DeviceInfo>();   //edits not uploaded yet, by IP address
 
     private int previuslySelectedItem;  //determines which device is selected in the list
+    private bool criticalOperationRunning;  //an upload is running: its controls stay disabled until it ends
 
     public FrmMain()
     {
@@ -167,8 +168,8 @@ namespace FC10Eth_Control_Application
         }
         else  //This was the last device that was in the list...
         {
-          this.fillListWithDevices();
           this.message(false, null, null);
+          this.fillListWithDevices();
 
         }
       }
@@ -216,6 +217,7 @@ namespace FC10Eth_Control_Application
     {
       this.BeginInvoke(new Action(() => 
       {
+        this.criticalOperationRunning = false;
         this.setCriticalOperationEnabled(true);
       }));
 
@@ -504,7 +506,12 @@ namespace FC10Eth_Control_Application
     {
       if (index != previuslySelectedItem)
       {
-        editedDevices[listIndexToIP[previuslySelectedItem]] = saveDeviceInfo(previuslySelectedItem);
+        DeviceInfo edits;
+        if (!trySaveDeviceInfo(previuslySelectedItem, out edits))
+        {
+          return;
+        }
+        editedDevices[listIndexToIP[previuslySelectedItem]] = edits;
         previuslySelectedItem = index;
       }
 
@@ -638,6 +645,25 @@ namespace FC10Eth_Control_Application
       return deviceInfo;
     }
 
+    /// <summary>
+    /// Saves the fields as saveDeviceInfo() does; a value that isn't an IP address
+    /// or a number is shown to the user and nothing is saved.
+    /// </summary>
+    private bool trySaveDeviceInfo(int index, out DeviceInfo deviceInfo)
+    {
+      try
+      {
+        deviceInfo = this.saveDeviceInfo(index);
+        return true;
+      }
+      catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentException)
+      {
+        deviceInfo = new DeviceInfo();
+        Utils.ShowMessageBox(this, "Invalid Value", "Invalid IP address or number.\nUse four numbers between 0 and 255.", ConfirmDialog.DIALOG_ICON.ERROR);
+        return false;
+      }
+    }
+
     private IPAddress fixIPformat(string ipAddr)
     {
       /* Incase the user typed - 001.2.003.4 instead of 1.2.3.4 */
@@ -662,9 +688,15 @@ namespace FC10Eth_Control_Application
       {
         setCriticalOperationEnabled(false);
 
-        DeviceInfo newDevInfo = this.saveDeviceInfo(this.previuslySelectedItem);
+        DeviceInfo newDevInfo;
+        if (!this.trySaveDeviceInfo(this.previuslySelectedItem, out newDevInfo))
+        {
+          setCriticalOperationEnabled(true);
+          return;
+        }
         DeviceInfo oldDevInfo = this.foundDevices[listIndexToIP[this.previuslySelectedItem]];
 
+        this.criticalOperationRunning = true;
         this._FC10EthController.UpdateDeviceConfigurations(oldDevInfo, newDevInfo);
       }
     }
@@ -777,6 +809,11 @@ namespace FC10Eth_Control_Application
       else
       {
         this.switchAppMode(APP_MODES.NORMAL);
+      }
+
+      if (this.criticalOperationRunning)
+      {
+        this.setCriticalOperationEnabled(false);
       }
     }
 

@@ -217,7 +217,7 @@ namespace SydaLia.Connections
                     {
 
                         Array.Resize(ref rawdata, rawdata.Length + dummy.Length);
-                        Array.Copy(dummy, 0, rawdata, 0, dummy.Length);
+                        Array.Copy(dummy, 0, rawdata, rawdata.Length - dummy.Length, dummy.Length);
                         Console.WriteLine("rawdata :" + rawdata.Length);
                     }
 
@@ -367,7 +367,7 @@ namespace SydaLia.Connections
 							buffer[1] = (byte)(packetCounter % 256);
 
 							// set data length
-							buffer[2] = (byte)(0 / 256);
+							buffer[2] = (byte)((numBytesThisPacket + 2) / 256);
 							buffer[3] = (byte)((numBytesThisPacket + 2) % 256);
 
 							// copy actual packet_data
@@ -405,7 +405,7 @@ namespace SydaLia.Connections
 								return response;
 							}
 
-							callFilePacketWasSend(packetCounter, numDataBytesToSend / SEND_BUFFER_MAXSIZE, null);
+							callFilePacketWasSend(packetCounter, (int)Math.Ceiling((double)numDataBytesToSend / _packetSize), null);
 						}
 
 						timeOutReceived = DateTime.Now.AddSeconds(2);
@@ -782,7 +782,7 @@ namespace SydaLia.Connections
 
                     lastSentByteIdx = (SEND_BUFFER_MAXSIZE - 6) * packetCounter;
 
-                    callFilePacketWasSend(packetCounter, numDataBytesToSend / SEND_BUFFER_MAXSIZE, null);
+                    callFilePacketWasSend(packetCounter, (int)Math.Ceiling((double)numDataBytesToSend / (SEND_BUFFER_MAXSIZE - 6)), null);
 				}
                 DateTime endResponse = DateTime.Now;
                 endResponse = endResponse.AddSeconds(3);
@@ -924,9 +924,11 @@ namespace SydaLia.Connections
 			byte[] data = new byte[len];
 			serialPort.ReadTimeout = 3000;
 
-			serialPort.Read (data, 0, len);
-
-			isReadingBytes = false;
+			try {
+				Array.Resize(ref data, serialPort.Read (data, 0, len));
+			} finally {
+				isReadingBytes = false;
+			}
 
 			return data;
 		}
@@ -941,9 +943,14 @@ namespace SydaLia.Connections
             }
             serialPort.ReadTimeout = 2000;
            
-            serialPort.Read(data, 0, len);
-
-            isReadingBytes = false;
+            try
+            {
+                Array.Resize(ref data, serialPort.Read(data, 0, len));
+            }
+            finally
+            {
+                isReadingBytes = false;
+            }
 
             return data;
         }
@@ -1033,9 +1040,9 @@ namespace SydaLia.Connections
 
         public void ChangeBaudRate(int newBaudRate)
         {
-            serialParams.baud = newBaudRate;
             if (serialParams != null)
             {
+                serialParams.baud = newBaudRate;
                 
                 serialPort.Close();
                 try

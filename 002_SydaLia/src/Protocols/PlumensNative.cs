@@ -64,7 +64,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest)
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)
@@ -72,7 +72,7 @@ namespace SydaLia.Protocols
                     parameters += parameterList[i] + " ";
                 }
                 parameters = parameters.Substring(0, parameters.Length - 1);
-                return command + parameters + "\r";
+                return command + " " + parameters + "\r";
             }
 
             return command + "\r";
@@ -83,7 +83,7 @@ namespace SydaLia.Protocols
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
 
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)

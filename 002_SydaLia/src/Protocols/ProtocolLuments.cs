@@ -115,7 +115,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest)
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)
@@ -123,7 +123,7 @@ namespace SydaLia.Protocols
                     parameters += parameterList[i] + ",";
                 }
                 parameters = parameters.Substring(0, parameters.Length - 1);
-                return "#" + command + parameters + "\r";
+                return "#" + command + " " + parameters + "\r";
 
             }
             else
@@ -144,7 +144,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest, int kid)
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)
@@ -152,7 +152,7 @@ namespace SydaLia.Protocols
                     parameters += parameterList[i] + ",";
                 }
                 parameters = parameters.Substring(0, parameters.Length - 1);
-                return "#" + kid + "@" + command + parameters + "\r";
+                return "#" + kid + "@" + command + " " + parameters + "\r";
 
             }
             else
@@ -192,7 +192,7 @@ namespace SydaLia.Protocols
             //you will need to check the response if it's on the data passed 
             int index = Utils.checkEquals(response, expectedResponse, 0);
             int startIndex = index + expectedResponse.Length;
-            if (index > 0 && startIndex < response.Length)
+            if (index >= 0 && startIndex < response.Length)
             {
                 int length = response.IndexOf("\r") - startIndex;
                 if (length < 0)
@@ -259,7 +259,7 @@ namespace SydaLia.Protocols
 
                     string[] splited = data.Split(' ');
 
-                    string parNumbers = data.Substring(data.IndexOf(' '));
+                    string parNumbers = data.IndexOf(' ') > 0 ? data.Substring(data.IndexOf(' ')) : data;
                     string[] par = parNumbers.Split(',');
 
                     for (int i = 0; i < par.Length; i++)
@@ -328,7 +328,8 @@ namespace SydaLia.Protocols
                     string commandID = xmlParser.FindCommandByResponse(r, ref isGet);
                     if (string.IsNullOrEmpty(commandID) )
                     {
-                        commandID = xmlParser.FindCommandByResponse(r + " " + par[0] + "," + par[1], ref isGet);
+                        if (par.Length > 1)
+                            commandID = xmlParser.FindCommandByResponse(r + " " + par[0] + "," + par[1], ref isGet);
                     }
 
                     //dispatch the event

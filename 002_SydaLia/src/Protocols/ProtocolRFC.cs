@@ -57,7 +57,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest)
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)
@@ -78,7 +78,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest, int kid)
         {
             string command = xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList != null)
+            if (parameterList != null && parameterList.Length > 0)
             {
                 string parameters = "";
                 for (int i = 0; i < parameterList.Length; i++)

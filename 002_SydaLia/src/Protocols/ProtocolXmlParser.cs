@@ -46,10 +46,10 @@ namespace SydaLia.Protocols
                 switch (fileName)
                 {
                     case SydaLia.Protocols.ProtocolName.P3000:
-                        rd = new StringReader(Resources.P3K);
+                        rd = new StringReader(Resources.P3000);
                         break;
                     case SydaLia.Protocols.ProtocolName.P3K:
-                        rd = new StringReader(Resources.P3000);
+                        rd = new StringReader(Resources.P3K);
                         break;
                     case SydaLia.Protocols.ProtocolName.PLumens:
                         rd = new StringReader(Resources.PLumen);

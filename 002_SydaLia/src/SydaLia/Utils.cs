@@ -16,7 +16,7 @@ namespace SydaLia
         public static int checkEquals(string text, string param,int index) {
           Regex rx = new Regex(param);
           MatchCollection matches = rx.Matches(text);
-          if (matches.Count == 0) return -1;
+          if (matches.Count <= index) return -1;
           return matches[index].Index;
         }
 

@@ -23,6 +23,7 @@ namespace FC10Eth_Control_Application {
             confirm.Dialog_icon = icon;
             confirm.setText(title, message);
             confirm.ShowDialog(owner);
+            confirm.Dispose();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -22,7 +23,7 @@ namespace FC10Eth_Control_Application.Controller
 
         private DeviceSensor devSensor;
         private bool deviceUpdatedMessageRecieved;
-        private bool deviceInfoMessageRecieved;
+        private ConcurrentDictionary<string, bool> deviceInfoMessageRecieved = new ConcurrentDictionary<string, bool>();
 
         private ConnectionsManager connManager = new ConnectionsManager();
         private Dictionary<string, DeviceInfo> devices = new Dictionary<string, DeviceInfo>();
@@ -245,7 +246,7 @@ namespace FC10Eth_Control_Application.Controller
                     TypeBoardInfo item = this.DeserializeMsg(deviceData);
                     DeviceInfo newDevInfo = convertToDeviceInfoFormat(item);
                     this.devices[newDevInfo.IP.ToString()] = newDevInfo;
-                    this.deviceInfoMessageRecieved = true;
+                    this.deviceInfoMessageRecieved[newDevInfo.IP.ToString()] = true;
                 }
 
                 // SETC response from rd command
@@ -477,13 +478,13 @@ namespace FC10Eth_Control_Application.Controller
         // Get device info by sending get info command
         public DeviceInfo? GetDeviceInfo(string ipAddr)
         {
-            this.deviceInfoMessageRecieved = false;
+            this.deviceInfoMessageRecieved[ipAddr] = false;
             if (this.connManager.SendStringToConnectionByIP(ipAddr, "rda \0\0") == true)
             {
                 DateTime waitResponseTimeOut = DateTime.Now.AddMilliseconds(2000);
                 while (waitResponseTimeOut > DateTime.Now)
                 {
-                    if (this.deviceInfoMessageRecieved == true)
+                    if (this.deviceInfoMessageRecieved[ipAddr] == true)
                     {
                         return this.devices[ipAddr];
                     }
@@ -499,13 +500,13 @@ namespace FC10Eth_Control_Application.Controller
             if (this.connManager.SendStringToConnectionByIP(ipAddr, "rda \0\0") == true)
             {
                 int timePassed = 0;
-                this.deviceInfoMessageRecieved = false;
+                this.deviceInfoMessageRecieved[ipAddr] = false;
                 Timer waitResponseTimeOut = new Timer(200);
                 waitResponseTimeOut.Elapsed += delegate(object sender, ElapsedEventArgs e)
                 {
                     if (deviceInfoResponseHandlerEvent != null)
                     {
-                        if (this.deviceInfoMessageRecieved == true)
+                        if (this.deviceInfoMessageRecieved[ipAddr] == true)
                         {
                             ((Timer)sender).Stop();
                             this.deviceInfoResponseHandlerEvent(ipAddr, this.devices[ipAddr], DEVICE_INFO_REQUEST_STATUS.OK);
@@ -517,7 +518,7 @@ namespace FC10Eth_Control_Application.Controller
                         if (timePassed >= 2000)
                         {
                             ((Timer)sender).Stop();
-                            this.deviceInfoResponseHandlerEvent(ipAddr, this.devices[ipAddr], DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
+                            this.deviceInfoResponseHandlerEvent(ipAddr, this.devices.ContainsKey(ipAddr) ? this.devices[ipAddr] : new DeviceInfo(), DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
                         }
                     }
                 };

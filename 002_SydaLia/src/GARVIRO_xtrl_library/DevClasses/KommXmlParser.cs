@@ -264,7 +264,7 @@ namespace SydaLia
                 try
                 {
                     System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(XmlDeviceInfoFile));
-                    using (FileStream fs = new FileStream(filename, FileMode.Open))
+                    using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
                     {
                         device = (XmlDeviceInfoFile)serializer.Deserialize(fs);
                     }

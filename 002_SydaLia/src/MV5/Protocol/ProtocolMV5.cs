@@ -105,7 +105,7 @@ namespace SydaLia.Protocols
         {
             string cmd = this.xmlParser.GetCommand(commandName, isGet, isRequest);
 
-            if (parameterList == null)
+            if (parameterList == null || parameterList.Length == 0)
             {
                 return "#" + cmd + "\r";
             }
@@ -125,7 +125,7 @@ namespace SydaLia.Protocols
         {
             string cmd = this.xmlParser.GetCommand(commandName, isGet, isRequest);
 
-            if (parameterList == null)
+            if (parameterList == null || parameterList.Length == 0)
             {
                 return "#" + kid + "@" + cmd + "\r";
             }
@@ -153,7 +153,7 @@ namespace SydaLia.Protocols
             int index = Utils.checkEquals(response, expectedResponse, 0);
             int lastIndex = index + expectedResponse.Length;
 
-            if (index > 0 && lastIndex < response.Length)
+            if (index >= 0 && lastIndex < response.Length)
             {
                 int lenght = response.IndexOf("\r") - lastIndex;
                 if (lenght < 0)
@@ -208,7 +208,7 @@ namespace SydaLia.Protocols
                 string type = "UNKNOWN";
                 data = data.Replace("  ", " ");
                 string[] commands = data.Split(' ');
-                string parameters = data.Substring(data.IndexOf(' '));
+                string parameters = data.IndexOf(' ') > 0 ? data.Substring(data.IndexOf(' ')) : data;
                 string[] strParams = parameters.Split(',');
                 for (int i = 0; i < strParams.Length; i++)
                 {
@@ -290,7 +290,8 @@ namespace SydaLia.Protocols
                 if (string.IsNullOrEmpty(foundCommand))
                 {
                     // check if response is ERR xx                    
-                    foundCommand = this.GetXmlParser().FindCommandByResponse(commandResponse + " " + strParams[0] + "," + strParams[1], ref isRequest);
+                    if (strParams.Length > 1)
+                        foundCommand = this.GetXmlParser().FindCommandByResponse(commandResponse + " " + strParams[0] + "," + strParams[1], ref isRequest);
                 }
 
                 if (this.dataReceived != null)

@@ -58,7 +58,8 @@ namespace SydaLia.XmlDevice
                 }
             }
 
-            paramsStr = paramsStr.Substring(0, paramsStr.Length - 1);
+            if (paramsStr.Length > 0)
+                paramsStr = paramsStr.Substring(0, paramsStr.Length - 1);
             string kid = "";
             if (p3001Cmd.KNetID != null)
             {

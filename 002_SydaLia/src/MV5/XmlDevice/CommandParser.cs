@@ -136,7 +136,7 @@ namespace SydaLia.XmlDevice
 
             if (index >= 0)
             {
-                commandName = commandName.Substring(0, commandName.Length - 1);
+                commandName = commandName.TrimEnd('?');
             }           
 
             Command = getCommand(commandName, data, cmdType);
@@ -169,9 +169,9 @@ namespace SydaLia.XmlDevice
                             Command = new XmlDeviceInfoFile.P3001.Command(this.xmlDeviceInfoFile.Protocol3001.Commands[j]);
 
                             // set values
-                            for (int k = 0; k < data.Length; k++)
+                            for (int k = 0; k < data.Length && k < Command.getParameters(cmdType).Count; k++)
                             {
-                                Command.ReplyParameters[k].Content = data[k];
+                                Command.getParameters(cmdType)[k].Content = data[k];
                             }
 
                             return Command;

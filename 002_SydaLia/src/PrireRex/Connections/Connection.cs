@@ -321,6 +321,7 @@ namespace SydaLia.Connections
             }
 
             private Queue<Command> cmdCycleQ = new Queue<Command>();
+            private readonly object cmdCycleQLock = new object(); // the timer's event runs on a pool thread
 
             public void setEnable(Boolean isEnabled)
             {
@@ -345,46 +346,59 @@ namespace SydaLia.Connections
             public void addCommandToSendQueue(string command, string[] parameterList, bool isGet)
             {
                 Command newCmd = new Command(command, parameterList, isGet);
-                cmdCycleQ.Enqueue(newCmd);
+                lock (cmdCycleQLock)
+                {
+                    cmdCycleQ.Enqueue(newCmd);
+                }
             }
 
             public void removeCommandFromSendQueue(string command)
             {
-                if (this.cmdCycleQ.Count == 0)
+                lock (cmdCycleQLock)
                 {
-                    return;
-                }
-                bool timerCurrentState = this.timer.Enabled;
-                Queue<Command> newCmdCycleQ = new Queue<Command>();
-                int len = this.cmdCycleQ.Count;
-                for (int i = 0 ; i < len ; i++ )
-                {
-                    if (this.cmdCycleQ.ElementAt(i).NAME != command)
+                    if (this.cmdCycleQ.Count == 0)
                     {
-                        newCmdCycleQ.Enqueue(this.cmdCycleQ.ElementAt(i));
+                        return;
                     }
+                    bool timerCurrentState = this.timer.Enabled;
+                    Queue<Command> newCmdCycleQ = new Queue<Command>();
+                    int len = this.cmdCycleQ.Count;
+                    for (int i = 0 ; i < len ; i++ )
+                    {
+                        if (this.cmdCycleQ.ElementAt(i).NAME != command)
+                        {
+                            newCmdCycleQ.Enqueue(this.cmdCycleQ.ElementAt(i));
+                        }
+                    }
+                    this.setEnable(false);
+                    this.cmdCycleQ = newCmdCycleQ;
+                    this.setEnable(timerCurrentState);
                 }
-                this.setEnable(false);
-                this.cmdCycleQ = newCmdCycleQ;
-                this.setEnable(timerCurrentState);
                            }
 
             public void clearSendQueue()
             {
-                cmdCycleQ.Clear(); 
+                lock (cmdCycleQLock)
+                {
+                    cmdCycleQ.Clear();
+                }
             }
 
             private void OnTimedEvent(Object source, ElapsedEventArgs e)
             {
-                if(cmdCycleQ.Count == 0)
+                Command cmd;
+                lock (cmdCycleQLock)
                 {
-                    this.timer.Enabled = false;
-                    return;
-                }
-                Command cmd = cmdCycleQ.Dequeue();
-                if (!this.singleCycle)
-                {
-                    cmdCycleQ.Enqueue(cmd);
+                    if(cmdCycleQ.Count == 0)
+                    {
+                        this.timer.Enabled = false;
+                        return;
+                    }
+                    cmd = cmdCycleQ.Dequeue();
+                    if (!this.singleCycle)
+                    {
+                        cmdCycleQ.Enqueue(cmd);
+                    }
                 }
                 if (cmd != null)
                 {

@@ -16,6 +16,7 @@ namespace SydaLia
         {
             this.len = length;
             data = new string[length];
+            bufferLen = Math.Min(bufferLen, length - 1);
         }
 
         public void add(string dataToAdd)
@@ -51,6 +52,10 @@ namespace SydaLia
                 {
                     lasts = this.bufferLen;
                 }
+                if (lasts > this.index)
+                {
+                    return "";
+                }
                 return this.data[this.index - lasts];
             }
             return "";
@@ -59,7 +64,7 @@ namespace SydaLia
         public string getEdid()
         {
             string rc = "";
-            int endEdidIndex = 0;
+            int endEdidIndex = -1;
             int beginIndex = 0;
             for (int i = this.index - 1 ; i > this.index - this.bufferLen && i >= 0 ; i --)
             {
@@ -78,7 +83,7 @@ namespace SydaLia
                 }
             }
 
-            if (beginIndex == 0 || endEdidIndex == 0)
+            if (beginIndex == 0 || endEdidIndex == -1)
             {
                 return "";
             }

@@ -43,6 +43,7 @@ namespace SydaLia.Connections
             get {
                 return localPort;
             } set {
+                localPort = value;
                 Properties.Settings.Default.localPort = value;
             }
         }
@@ -141,11 +142,12 @@ namespace SydaLia.Connections
             }
             catch (Exception ex)
             {
+                _isConnected = false;
+                udpSock?.Close();
                 if (IsForceLocalPort && ForcedLocalPortValue > 0) { 
                     ForcedLocalPortValue = 0;
                     Connect();
                 }
-                _isConnected = false;
                 Console.WriteLine("UDP Error " + ex.Message);
             }
         }
@@ -367,6 +369,7 @@ namespace SydaLia.Connections
                     if (_answer.Length == 0)
                     {
                         Console.WriteLine(@"UDP Response Time Out");
+                        fillAnswer = false;
                         return "Time Out";
                     }
                     else
@@ -376,6 +379,7 @@ namespace SydaLia.Connections
                         if (ans.Contains("ERR"))
                         {                          
                             Console.WriteLine(@"UDP Response Time Out");
+                            fillAnswer = false;
                             return ans;
                         }
                     }
@@ -472,6 +476,7 @@ namespace SydaLia.Connections
                                     er = ans.Substring(ans.IndexOf("ERR"));
                                     Console.WriteLine(er);
                                     callFilePacketWasSend(0, 0, er);
+                                    fillAnswer = false;
                                     return ans;
                                 }
                                 if (ans.Contains(" OK"))
@@ -491,6 +496,7 @@ namespace SydaLia.Connections
                                 // Time out with no retry
                                 Utils.writeToLogFile("UDP Response Time Out (NO Retry)- STOP SENDING");
                                 callFilePacketWasSend(0, 0, "UDP Response Time Out");
+                                fillAnswer = false;
                                 return "Time Out";
                             }
 
@@ -499,6 +505,7 @@ namespace SydaLia.Connections
                             {
                                 Utils.writeToLogFile("UDP Response Time Out - STOP SENDING");
                                 callFilePacketWasSend(0, 0, "UDP Response Time Out");
+                                fillAnswer = false;
                                 return "Time Out";
                             }
 
@@ -531,7 +538,7 @@ namespace SydaLia.Connections
                             currentPosition = (_packetSize - 6) * packetPosition;
 
                             // synchronize the answer and the file 
-                            callFilePacketWasSend(packetPosition, dataSize / BufferSize, null);
+                            callFilePacketWasSend(packetPosition, (int)Math.Ceiling((double)dataSize / (_packetSize - 6)), null);
                             break;
                         }
 
@@ -606,6 +613,7 @@ namespace SydaLia.Connections
                 if (_answer.Length == 0)
                 {
                     Console.WriteLine(@"UDP Response Time Out");
+                    fillAnswer = false;
                     return "ERR";
                 }
 

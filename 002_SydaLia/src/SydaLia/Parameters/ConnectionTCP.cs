@@ -367,7 +367,7 @@ namespace SydaLia.Connections
                     }
 
                     key = (_packetSize - 6) * packet_number;
-                    callFilePacketWasSend(packet_number, keylen / datalen, null);
+                    callFilePacketWasSend(packet_number, (int)Math.Ceiling((double)keylen / (_packetSize - 6)), null);
                 }
                 fillAnswer = false;
                 return Encoding.ASCII.GetString(_answer);
@@ -523,7 +523,7 @@ namespace SydaLia.Connections
                         fillAnswer = false;
                         return str;
                     }
-                    callFilePacketWasSend(packetPosition, data.Length / (_packetSize + 6), null);
+                    callFilePacketWasSend(packetPosition, (int)Math.Ceiling((double)data.Length / _packetSize), null);
                 }
                 fillAnswer = false;
                 return Encoding.ASCII.GetString(_answer);

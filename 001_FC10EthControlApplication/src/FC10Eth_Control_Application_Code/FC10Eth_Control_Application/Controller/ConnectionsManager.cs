@@ -247,7 +247,7 @@ namespace FC10Eth_Control_Application.Controller
         {
             return (IPGlobalProperties.GetIPGlobalProperties()
                       .GetActiveUdpListeners()
-                      .Where(p => p.Port == portno).Count() == 1);
+                      .Any(p => p.Port == portno));
         }
 
         public void PrintConnectionsInfo()

@@ -117,8 +117,8 @@ namespace SydaLia
                 int errIndex = msg.IndexOf("ERR");
                 if (errIndex != -1)
                 {
-                    int lastCharIndex = msg.IndexOf('\r');
-                    this.ErrorCode = msg.Substring(errIndex, lastCharIndex - errIndex);
+                    int lastCharIndex = msg.IndexOf('\r', errIndex);
+                    this.ErrorCode = msg.Substring(errIndex, (lastCharIndex < 0 ? msg.Length : lastCharIndex) - errIndex);
                 }
 
                 PullKid(msg);
@@ -232,6 +232,8 @@ namespace SydaLia
             {
                 if (ErrorCode != null)
                     return ErrorCode;
+                if (Edid == null)
+                    return base.ToString();
 
                 System.Text.StringBuilder edid = new System.Text.StringBuilder();
                 for (int i = 0; i < Edid.Length; i++)
@@ -299,6 +301,8 @@ namespace SydaLia
             {
                 if (ErrorCode != null)
                     return ErrorCode;
+                if (Edid == null)
+                    return base.ToString();
 
                 System.Text.StringBuilder edid = new System.Text.StringBuilder();
                 for (int i = 0; i < Edid.Length; i++)

@@ -188,7 +188,7 @@ namespace FC10Eth_Control_Application.Controller
             
                 responseValidator.SetResponseRecieved(FC10EthCommNewResponseValidator.FC10EthNewResponses.Model, response_id);
 
-                if (data[0] == "FC-10ETH")
+                if (data[0] == "FC-10ETH" && !devices.ContainsKey(response_id))
                 {
                     FC10EthIPaddresses.Add(response_id);
 
@@ -681,7 +681,7 @@ namespace FC10Eth_Control_Application.Controller
                             if (timePassed >= 2000) // timeout
                             {
                                 ((Timer)sender).Stop();
-                                deviceInfoResponse(ipAddr, devices[ipAddr], DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
+                                deviceInfoResponse(ipAddr, devices.ContainsKey(ipAddr) ? devices[ipAddr] : new DeviceInfo(), DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
                             }
                         }
                     }

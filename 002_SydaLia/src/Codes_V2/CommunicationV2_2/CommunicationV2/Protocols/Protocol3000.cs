@@ -75,7 +75,7 @@ namespace SydaLia.Protocols
             for (int i = 0; i < commandName.Length; i++)
             {
                 string param = "";
-                if (parameterList[i] != null)
+                if (parameterList[i] != null && parameterList[i].Length > 0)
                 {
                     for (int j = 0; j < parameterList[i].Length; j++)
                         param += parameterList[i][j] + ",";
@@ -100,7 +100,7 @@ namespace SydaLia.Protocols
             for (int i = 0; i < commandName.Length; i++)
             {
                 string param = "";
-                if (parameterList[i] != null)
+                if (parameterList[i] != null && parameterList[i].Length > 0)
                 {
                     for (int j = 0; j < parameterList[i].Length; j++)
                         param += parameterList[i][j] + ",";
@@ -123,7 +123,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest)
         {
             string msg = base.xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList == null)
+            if (parameterList == null || parameterList.Length == 0)
             {
                 return "#" + msg + "\r";
             }
@@ -141,7 +141,7 @@ namespace SydaLia.Protocols
         public override string GetCommand(string commandName, string[] parameterList, bool isGet, bool isRequest, int kid)
         {
             string msg = base.xmlParser.GetCommand(commandName, isGet, isRequest);
-            if (parameterList == null)
+            if (parameterList == null || parameterList.Length == 0)
             {
                 return "#" + kid + "@" + msg + "\r";
             }
