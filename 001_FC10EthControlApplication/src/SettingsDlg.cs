@@ -52,7 +52,7 @@ namespace FC10Eth_Control_Application
 
         private void SettingsDlg_Load(object sender, EventArgs e)
         {
-            this.txtBroadcastAddress.EditText = Properties.Settings.Default.broadcastAddress.ToString();
+            this.txtBroadcastAddress.EditText = Properties.Settings.Default.broadcastAddress;
 
             // Create network interface list with only relevant interfaces.
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())

@@ -255,15 +255,11 @@ namespace FC10Eth_Control_Application.Controller
             Console.WriteLine("***** Connections Information: *****");
             foreach (KeyValuePair<string, Connection> con in connectionsDict)
             {
-                int local;
-                local = ((ConnectionUDP)con.Value).getAssignedLocalPort();
-                Console.WriteLine("IP address: " + con.Key + " , Local: " + local);
+                Console.WriteLine("IP address: " + con.Key + " , Local: " + ((ConnectionUDP)con.Value).getAssignedLocalPort());
             }
             foreach (KeyValuePair<CONNECTION_TYPE, Connection> con in broadcastConnectionsDict)
             {
-                int local;
-                local = ((ConnectionUDP)con.Value).getAssignedLocalPort();
-                Console.WriteLine("IP address: " + con.Key + " , Local: " + local);
+                Console.WriteLine("IP address: " + con.Key + " , Local: " + ((ConnectionUDP)con.Value).getAssignedLocalPort());
             }
         }
 

@@ -242,7 +242,7 @@ namespace FC10Eth_Control_Application.Controller
                 if (type == "NET_DHCP")
                 {
                     responseValidator.SetResponseRecieved(FC10EthCommNewResponseValidator.FC10EthNewResponses.DHCP, response_id);
-                    device.DHCP = (data[0] == "0" ? false : true);
+                    device.DHCP = data[0] != "0";
                 }
                 if (type == "UNIT_VERSION")
                 {
@@ -258,14 +258,14 @@ namespace FC10Eth_Control_Application.Controller
                 {
                     int speed, databits, stopbit;
                     if (data.Length < 5 ||
-                        !int.TryParse(data[1], out speed) ||
-                        !int.TryParse(data[2], out databits) ||
-                        !int.TryParse(data[4], out stopbit))
+                        !int.TryParse(data[param_baudrate], out speed) ||
+                        !int.TryParse(data[param_data_bits], out databits) ||
+                        !int.TryParse(data[param_stop_bit], out stopbit))
                     {
                         return;
                     }
                     PortInfo pi;
-                    if (data[0] == "1")
+                    if (data[param_uart_num] == "1")
                     {
                         pi = device.Port1;
                     }
@@ -276,16 +276,16 @@ namespace FC10Eth_Control_Application.Controller
                     pi.Speed = speed;
                     pi.Stopbit = stopbit;
                     pi.Databits = databits;
-                    pi.Parity = parityParameterToDeviceInfo(data[3]);
+                    pi.Parity = parityParameterToDeviceInfo(data[param_parity]);
                     pi.Stopbit = stopbit;
-                    if (data[0] == "1")
+                    if (data[param_uart_num] == "1")
                     {
                         // validate response
                         responseValidator.SetResponseRecieved(FC10EthCommNewResponseValidator.FC10EthNewResponses.UART1, response_id);
 
                         device.Port1 = pi;
                     }
-                    else if (data[0] == "2")
+                    else if (data[param_uart_num] == "2")
                     {
                         // validate response
                         responseValidator.SetResponseRecieved(FC10EthCommNewResponseValidator.FC10EthNewResponses.UART2, response_id);
@@ -494,7 +494,7 @@ namespace FC10Eth_Control_Application.Controller
 
             // 2. See what happens next
             int timePassed = 0;
-            Timer updateTimer = new Timer(500);
+            Timer updateTimer = new Timer(UPDATED_ALL_CONF_CHECK_PERIOD);
             updateTimer.Elapsed += (sender, e) =>
             {
                 if (deviceUpdateEnded != null)
@@ -530,8 +530,8 @@ namespace FC10Eth_Control_Application.Controller
                     }
                     else // still didn't receive all responses
                     {
-                        timePassed += 500;
-                        if (timePassed >= 4000) // timeout
+                        timePassed += UPDATED_ALL_CONF_CHECK_PERIOD;
+                        if (timePassed >= UPDATED_ERROR) // timeout
                         {
                             ((Timer)sender).Stop();
                             deviceUpdateEnded(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.ERROR);
@@ -549,9 +549,9 @@ namespace FC10Eth_Control_Application.Controller
         private string[] commandUARTparameters(int uartIndex, int baudRate, int databit, string parity, int stopbit)
         {
             string[] result = new string[5];
-            result[0] = uartIndex.ToString();
-            result[1] = baudRate.ToString();
-            result[2] = databit.ToString();
+            result[param_uart_num] = uartIndex.ToString();
+            result[param_baudrate] = baudRate.ToString();
+            result[param_data_bits] = databit.ToString();
             if (parity == "None")
             {
                 parity = "N";
@@ -572,8 +572,8 @@ namespace FC10Eth_Control_Application.Controller
             {
                 parity = "S";
             }
-            result[3] = parity;
-            result[4] = stopbit.ToString();
+            result[param_parity] = parity;
+            result[param_stop_bit] = stopbit.ToString();
             return result;
         }
 
@@ -629,7 +629,7 @@ namespace FC10Eth_Control_Application.Controller
                 requestFC10ETHInfo(ipAddr);
 
                 // wait for complete info (or timeout)
-                DateTime timeStopWaiting = DateTime.Now.AddMilliseconds(2000);
+                DateTime timeStopWaiting = DateTime.Now.AddMilliseconds(DEVICE_INFO_REQUEST_TIMEOUT);
                 while (timeStopWaiting > DateTime.Now)
                 {
                     if (responseValidator.AreAllRecieved()) // device answered and all information exists
@@ -638,7 +638,7 @@ namespace FC10Eth_Control_Application.Controller
                     }
                     else
                     {
-                        Thread.Sleep(200);
+                        Thread.Sleep(DEVICE_INFO_RESPONSES_CHECK_PERIOD);
                     }
                 }
 
@@ -665,7 +665,7 @@ namespace FC10Eth_Control_Application.Controller
             {
                 requestFC10ETHInfo(ipAddr);
                 int timePassed = 0;
-                Timer updateTimer = new Timer(200);
+                Timer updateTimer = new Timer(DEVICE_INFO_RESPONSES_CHECK_PERIOD);
                 updateTimer.Elapsed += (sender, e) =>
                 {
                     if (deviceInfoResponse != null)
@@ -677,8 +677,8 @@ namespace FC10Eth_Control_Application.Controller
                         }
                         else // still didn't receive all responses
                         {
-                            timePassed += 200;
-                            if (timePassed >= 2000) // timeout
+                            timePassed += DEVICE_INFO_RESPONSES_CHECK_PERIOD;
+                            if (timePassed >= DEVICE_INFO_REQUEST_TIMEOUT) // timeout
                             {
                                 ((Timer)sender).Stop();
                                 deviceInfoResponse(ipAddr, devices.ContainsKey(ipAddr) ? devices[ipAddr] : new DeviceInfo(), DEVICE_INFO_REQUEST_STATUS.TIME_OUT);

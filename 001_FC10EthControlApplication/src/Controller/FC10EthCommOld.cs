@@ -52,160 +52,22 @@ namespace FC10Eth_Control_Application.Controller
         public string BroadcastIP { get { return this.broadcastIP; } set { this.broadcastIP = value; } }
         #endregion
 
-        #region Delegate declarations
-        private endDevicesSearchHandler endDevicesSearchHandlerEvent;
-        private deviceUpdateEndedHandler deviceUpdateEndedHandlerEvent;
-        private deviceCommunicationErrorHandler deviceCommunicationErrorHandlerEvent;
-        private deviceRespondingAgainHandler deviceRespondingAgainHandlerEvent;
-        private deviceInfoResponseHandler deviceInfoResponseHandlerEvent;
-        #endregion
-
         #region Events
         /// <summary>
         /// On end critical devices search done
         /// </summary>
-        public event endDevicesSearchHandler endDeviceSearch
-        {
-            add
-            {
-                endDevicesSearchHandler endDeviceSearchHandler = endDevicesSearchHandlerEvent;
-                endDevicesSearchHandler endDeviceSearchHandler2;
-                do
-                {
-                    endDeviceSearchHandler2 = endDeviceSearchHandler;
-                    endDevicesSearchHandler value2 = (endDevicesSearchHandler)Delegate.Combine(endDeviceSearchHandler2, value);
-                    endDeviceSearchHandler = System.Threading.Interlocked.CompareExchange(ref endDevicesSearchHandlerEvent, value2, endDeviceSearchHandler2);
-                }
-                while ((object)endDeviceSearchHandler != (object)endDeviceSearchHandler2);
-            }
-            remove
-            {
-                endDevicesSearchHandler endDeviceSearchHandler = endDevicesSearchHandlerEvent;
-                endDevicesSearchHandler endDeviceSearchHandler2;
-                do
-                {
-                    endDeviceSearchHandler2 = endDeviceSearchHandler;
-                    endDevicesSearchHandler value2 = (endDevicesSearchHandler)Delegate.Remove(endDeviceSearchHandler2, value);
-                    endDeviceSearchHandler = System.Threading.Interlocked.CompareExchange(ref endDevicesSearchHandlerEvent, value2, endDeviceSearchHandler2);
-                }
-                while ((object)endDeviceSearchHandler != (object)endDeviceSearchHandler2);
-            }
-        }
+        public event endDevicesSearchHandler endDeviceSearch;
 
         /// <summary>
         /// On device parameters update failed or OK
         /// </summary>
-        public event deviceUpdateEndedHandler deviceUpdateEnded
-        {
-            add
-            {
-                deviceUpdateEndedHandler deviceUpdateEnded = deviceUpdateEndedHandlerEvent;
-                deviceUpdateEndedHandler deviceUpdateEnded2;
-                do
-                {
-                    deviceUpdateEnded2 = deviceUpdateEnded;
-                    deviceUpdateEndedHandler value2 = (deviceUpdateEndedHandler)Delegate.Combine(deviceUpdateEnded2, value);
-                    deviceUpdateEnded = System.Threading.Interlocked.CompareExchange(ref deviceUpdateEndedHandlerEvent, value2, deviceUpdateEnded2);
-                }
-                while ((object)deviceUpdateEnded != (object)deviceUpdateEnded2);
-            }
-            remove
-            {
-                deviceUpdateEndedHandler deviceUpdateEnded = deviceUpdateEndedHandlerEvent;
-                deviceUpdateEndedHandler deviceUpdateEnded2;
-                do
-                {
-                    deviceUpdateEnded2 = deviceUpdateEnded;
-                    deviceUpdateEndedHandler value2 = (deviceUpdateEndedHandler)Delegate.Remove(deviceUpdateEnded2, value);
-                    deviceUpdateEnded = System.Threading.Interlocked.CompareExchange(ref deviceUpdateEndedHandlerEvent, value2, deviceUpdateEnded2);
-                }
-                while ((object)deviceUpdateEnded != (object)deviceUpdateEnded2);
-            }
-        }
+        public event deviceUpdateEndedHandler deviceUpdateEnded;
 
-        public event deviceCommunicationErrorHandler deviceCommunicationError
-        {
-            add
-            {
-                deviceCommunicationErrorHandler deviceCommunicationErrorHandler = deviceCommunicationErrorHandlerEvent;
-                deviceCommunicationErrorHandler deviceCommunicationErrorHandler2;
-                do
-                {
-                    deviceCommunicationErrorHandler2 = deviceCommunicationErrorHandler;
-                    deviceCommunicationErrorHandler value2 = (deviceCommunicationErrorHandler)Delegate.Combine(deviceCommunicationErrorHandler2, value);
-                    deviceCommunicationErrorHandler = System.Threading.Interlocked.CompareExchange(ref deviceCommunicationErrorHandlerEvent, value2, deviceCommunicationErrorHandler2);
-                }
-                while ((object)deviceCommunicationErrorHandler != (object)deviceCommunicationErrorHandler2);
-            }
-            remove
-            {
-                deviceCommunicationErrorHandler deviceCommunicationErrorHandler = deviceCommunicationErrorHandlerEvent;
-                deviceCommunicationErrorHandler deviceCommunicationErrorHandler2;
-                do
-                {
-                    deviceCommunicationErrorHandler2 = deviceCommunicationErrorHandler;
-                    deviceCommunicationErrorHandler value2 = (deviceCommunicationErrorHandler)Delegate.Remove(deviceCommunicationErrorHandler2, value);
-                    deviceCommunicationErrorHandler = System.Threading.Interlocked.CompareExchange(ref deviceCommunicationErrorHandlerEvent, value2, deviceCommunicationErrorHandler2);
-                }
-                while ((object)deviceCommunicationErrorHandler != (object)deviceCommunicationErrorHandler2);
-            }
-        }
+        public event deviceCommunicationErrorHandler deviceCommunicationError;
 
-        public event deviceRespondingAgainHandler deviceRespondingAgain
-        {
-            add
-            {
-                deviceRespondingAgainHandler deviceRespondingAgainHandler = deviceRespondingAgainHandlerEvent;
-                deviceRespondingAgainHandler deviceRespondingAgainHandler2;
-                do
-                {
-                    deviceRespondingAgainHandler2 = deviceRespondingAgainHandler;
-                    deviceRespondingAgainHandler value2 = (deviceRespondingAgainHandler)Delegate.Combine(deviceRespondingAgainHandler2, value);
-                    deviceRespondingAgainHandler = System.Threading.Interlocked.CompareExchange(ref deviceRespondingAgainHandlerEvent, value2, deviceRespondingAgainHandler2);
-                }
-                while ((object)deviceRespondingAgainHandler != (object)deviceRespondingAgainHandler2);
-            }
-            remove
-            {
-                deviceRespondingAgainHandler deviceRespondingAgainHandler = deviceRespondingAgainHandlerEvent;
-                deviceRespondingAgainHandler deviceRespondingAgainHandler2;
-                do
-                {
-                    deviceRespondingAgainHandler2 = deviceRespondingAgainHandler;
-                    deviceRespondingAgainHandler value2 = (deviceRespondingAgainHandler)Delegate.Remove(deviceRespondingAgainHandler2, value);
-                    deviceRespondingAgainHandler = System.Threading.Interlocked.CompareExchange(ref deviceRespondingAgainHandlerEvent, value2, deviceRespondingAgainHandler2);
-                }
-                while ((object)deviceRespondingAgainHandler != (object)deviceRespondingAgainHandler2);
-            }
-        }
+        public event deviceRespondingAgainHandler deviceRespondingAgain;
 
-        public event deviceInfoResponseHandler deviceInfoResponse
-        {
-            add
-            {
-                deviceInfoResponseHandler deviceInfoResponseHandler = deviceInfoResponseHandlerEvent;
-                deviceInfoResponseHandler deviceInfoResponseHandler2;
-                do
-                {
-                    deviceInfoResponseHandler2 = deviceInfoResponseHandler;
-                    deviceInfoResponseHandler value2 = (deviceInfoResponseHandler)Delegate.Combine(deviceInfoResponseHandler2, value);
-                    deviceInfoResponseHandler = System.Threading.Interlocked.CompareExchange(ref deviceInfoResponseHandlerEvent, value2, deviceInfoResponseHandler2);
-                }
-                while ((object)deviceInfoResponseHandler != (object)deviceInfoResponseHandler2);
-            }
-            remove
-            {
-                deviceInfoResponseHandler deviceInfoResponseHandler = deviceInfoResponseHandlerEvent;
-                deviceInfoResponseHandler deviceInfoResponseHandler2;
-                do
-                {
-                    deviceInfoResponseHandler2 = deviceInfoResponseHandler;
-                    deviceInfoResponseHandler value2 = (deviceInfoResponseHandler)Delegate.Remove(deviceInfoResponseHandler2, value);
-                    deviceInfoResponseHandler = System.Threading.Interlocked.CompareExchange(ref deviceInfoResponseHandlerEvent, value2, deviceInfoResponseHandler2);
-                }
-                while ((object)deviceInfoResponseHandler != (object)deviceInfoResponseHandler2);
-            }
-        }
+        public event deviceInfoResponseHandler deviceInfoResponse;
         #endregion
 
         #region C-tor,D-tor
@@ -217,11 +79,11 @@ namespace FC10Eth_Control_Application.Controller
         }
         private void devSensor_deviceRespondingAgain(string ipAddr, Connection connection)
         {
-            if (this.deviceRespondingAgainHandlerEvent != null) this.deviceRespondingAgainHandlerEvent(ipAddr);
+            if (this.deviceRespondingAgain != null) this.deviceRespondingAgain(ipAddr);
         }
         private void devSensor_deviceNotResponding(string ipAddr, Connection connection)
         {
-            if (this.deviceCommunicationErrorHandlerEvent != null) this.deviceCommunicationErrorHandlerEvent(ipAddr, DEVICE_COMM_ERRORS.NOT_RESPONDING);
+            if (this.deviceCommunicationError != null) this.deviceCommunicationError(ipAddr, DEVICE_COMM_ERRORS.NOT_RESPONDING);
         }
         #endregion
 
@@ -263,7 +125,7 @@ namespace FC10Eth_Control_Application.Controller
         {
             DeviceInfo result = new DeviceInfo();
             result.MAC = _FC10EthCommOldDataConverter.byteToMACAddrConverter(device.MAC);
-            result.DHCP = (device.DHCP == 1) ? true : false;
+            result.DHCP = device.DHCP == 1;
             result.IP = new IPAddress(device.IP);
             result.Subnet = new IPAddress(device.Subnet);
             result.Gateway = new IPAddress(device.Gateway);
@@ -283,8 +145,8 @@ namespace FC10Eth_Control_Application.Controller
             result.Port2.Stopbit = _FC10EthCommOldDataConverter.byteToStopbitConverter(device.stopbit_2);
             result.Port1.Flow = _FC10EthCommOldDataConverter.byteToFlowConverter(device.flow_1);
             result.Port2.Flow = _FC10EthCommOldDataConverter.byteToFlowConverter(device.flow_2);
-            result.Port1.ActiveMode = (device.active_mode_1 == 1) ? true : false;
-            result.Port2.ActiveMode = (device.active_mode_2 == 1) ? true : false;
+            result.Port1.ActiveMode = device.active_mode_1 == 1;
+            result.Port2.ActiveMode = device.active_mode_2 == 1;
             result.FirmwareVer = _FC10EthCommOldDataConverter.byteToFirmwareVersionConverter(device.firmware_ver);
             result.Name = "FC-10ETH";
             result.DeviceType = DeviceType.FC10ETH_OLD;
@@ -349,7 +211,7 @@ namespace FC10Eth_Control_Application.Controller
                 {
                     ((Timer)sender).Stop();
 
-                    if (endDevicesSearchHandlerEvent != null) endDevicesSearchHandlerEvent(this);
+                    if (endDeviceSearch != null) endDeviceSearch(this);
 
                     // Create connection to each newly found device    
                     foreach (KeyValuePair<string, DeviceInfo> item in this.devices)
@@ -394,10 +256,10 @@ namespace FC10Eth_Control_Application.Controller
             {
                 // Wait timeout for device response.
                 int timePassed = 0;
-                Timer waitResponseTimeOut = new Timer(500);
+                Timer waitResponseTimeOut = new Timer(UPDATED_ALL_CONF_CHECK_PERIOD);
                 waitResponseTimeOut.Elapsed += delegate(object sender, ElapsedEventArgs e)
                 {
-                    if (deviceUpdateEndedHandlerEvent != null)
+                    if (deviceUpdateEnded != null)
                     {
                         if (deviceUpdatedMessageRecieved == true)
                         {
@@ -414,26 +276,26 @@ namespace FC10Eth_Control_Application.Controller
                                 DeviceInfo? newDeviceInfo = GetDeviceInfo(newDeviceIP);
                                 if (newDeviceInfo != null)
                                 {
-                                    this.deviceUpdateEndedHandlerEvent(devInfoOld, (DeviceInfo)newDeviceInfo, DEVICE_UPDATE_STATUS.OK_IP_CHANGED);
+                                    this.deviceUpdateEnded(devInfoOld, (DeviceInfo)newDeviceInfo, DEVICE_UPDATE_STATUS.OK_IP_CHANGED);
                                 }
                                 else
                                 {
-                                    this.deviceUpdateEndedHandlerEvent(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.ERROR);
+                                    this.deviceUpdateEnded(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.ERROR);
                                 }
                             }
                             else  // Successful update
                             {
-                                this.deviceUpdateEndedHandlerEvent(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.OK);
+                                this.deviceUpdateEnded(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.OK);
                             }
                             return;
                         }
 
                         // Timeout for update process
-                        timePassed += 500;
-                        if (timePassed >= 4000)
+                        timePassed += UPDATED_ALL_CONF_CHECK_PERIOD;
+                        if (timePassed >= UPDATED_ERROR)
                         {
                             ((Timer)sender).Stop();
-                            this.deviceUpdateEndedHandlerEvent(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.ERROR);
+                            this.deviceUpdateEnded(devInfoOld, devInfoNew, DEVICE_UPDATE_STATUS.ERROR);
                         }
                     }
                 };
@@ -469,7 +331,7 @@ namespace FC10Eth_Control_Application.Controller
         /// <summary>
         /// Close all connections and stop sensor.
         /// </summary>
-        public new void CloseAllConnections()
+        public void CloseAllConnections()
         {
             this.devSensor.StopSensing();
             this.connManager.CloseAllConnections();
@@ -481,14 +343,14 @@ namespace FC10Eth_Control_Application.Controller
             this.deviceInfoMessageRecieved[ipAddr] = false;
             if (this.connManager.SendStringToConnectionByIP(ipAddr, "rda \0\0") == true)
             {
-                DateTime waitResponseTimeOut = DateTime.Now.AddMilliseconds(2000);
+                DateTime waitResponseTimeOut = DateTime.Now.AddMilliseconds(DEVICE_INFO_REQUEST_TIMEOUT);
                 while (waitResponseTimeOut > DateTime.Now)
                 {
                     if (this.deviceInfoMessageRecieved[ipAddr] == true)
                     {
                         return this.devices[ipAddr];
                     }
-                    Thread.Sleep(200);
+                    Thread.Sleep(DEVICE_INFO_RESPONSES_CHECK_PERIOD);
                 }
             }
             return null;
@@ -501,24 +363,24 @@ namespace FC10Eth_Control_Application.Controller
             {
                 int timePassed = 0;
                 this.deviceInfoMessageRecieved[ipAddr] = false;
-                Timer waitResponseTimeOut = new Timer(200);
+                Timer waitResponseTimeOut = new Timer(DEVICE_INFO_RESPONSES_CHECK_PERIOD);
                 waitResponseTimeOut.Elapsed += delegate(object sender, ElapsedEventArgs e)
                 {
-                    if (deviceInfoResponseHandlerEvent != null)
+                    if (deviceInfoResponse != null)
                     {
                         if (this.deviceInfoMessageRecieved[ipAddr] == true)
                         {
                             ((Timer)sender).Stop();
-                            this.deviceInfoResponseHandlerEvent(ipAddr, this.devices[ipAddr], DEVICE_INFO_REQUEST_STATUS.OK);
+                            this.deviceInfoResponse(ipAddr, this.devices[ipAddr], DEVICE_INFO_REQUEST_STATUS.OK);
                             return;
                         }
 
                         // Timeout for response
-                        timePassed += 200;
-                        if (timePassed >= 2000)
+                        timePassed += DEVICE_INFO_RESPONSES_CHECK_PERIOD;
+                        if (timePassed >= DEVICE_INFO_REQUEST_TIMEOUT)
                         {
                             ((Timer)sender).Stop();
-                            this.deviceInfoResponseHandlerEvent(ipAddr, this.devices.ContainsKey(ipAddr) ? this.devices[ipAddr] : new DeviceInfo(), DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
+                            this.deviceInfoResponse(ipAddr, this.devices.ContainsKey(ipAddr) ? this.devices[ipAddr] : new DeviceInfo(), DEVICE_INFO_REQUEST_STATUS.TIME_OUT);
                         }
                     }
                 };
