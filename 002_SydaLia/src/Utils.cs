@@ -90,21 +90,21 @@ namespace SydaLia
         // rebuilds a string of a byte array as comma separated decimal values
         public static string ByteArrayToDecimal(byte[] bytesVector)
         {
-            string sNumeroTextoHex = string.Empty;
-            string sHexaPorCadaParDeCaracteres = string.Empty;
+            string decimalText = string.Empty;
+            string byteText = string.Empty;
 
             if (bytesVector == null)
                 return string.Empty;
 
             for (int i = 0; i < bytesVector.Length; i++)
             {
-                sHexaPorCadaParDeCaracteres = bytesVector[i].ToString();
-                sNumeroTextoHex = sNumeroTextoHex + sHexaPorCadaParDeCaracteres + " ";
+                byteText = bytesVector[i].ToString();
+                decimalText = decimalText + byteText + " ";
             }
 
-            sNumeroTextoHex = sNumeroTextoHex.Trim().Replace(" ", ",");
+            decimalText = decimalText.Trim().Replace(" ", ",");
 
-            return sNumeroTextoHex;
+            return decimalText;
         }
     }
 }

@@ -374,7 +374,7 @@ namespace SydaLia.Connections
                     this.cmdCycleQ = newCmdCycleQ;
                     this.setEnable(timerCurrentState);
                 }
-                           }
+            }
 
             public void clearSendQueue()
             {

@@ -13,20 +13,20 @@ namespace SydaLia.Protocols
 
         int numPacketsReceived;
         int numPacketsSent;
-        int packetisze = 1000;
+        int packetSize = 1000;
 
         public int getPacketSize()
         {
-            return packetisze;
+            return packetSize;
         }
 
         public PacketQueue(int width)
         {
-            packetisze = width * 2 + 30;
+            packetSize = width * 2 + 30;
             packetsQueue = new byte[arraysize][];
             for (int k = 0; k < packetsQueue.Length; k++)
             {
-                packetsQueue[k] = new byte[packetisze];
+                packetsQueue[k] = new byte[packetSize];
             }
         }
 
@@ -64,7 +64,7 @@ namespace SydaLia.Protocols
 
             try
             {
-                Array.Copy(packetsQueue[indexToRemove], newPacket, packetisze);
+                Array.Copy(packetsQueue[indexToRemove], newPacket, packetSize);
 
                 indexToRemove++;
                 numPacketsSent++;

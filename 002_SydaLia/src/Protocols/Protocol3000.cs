@@ -262,12 +262,12 @@ namespace SydaLia.Protocols
                 data = data.Replace("\r", "");
                 items = data.Split(' ');
                 int pos = data.IndexOf(' ');
-                string substitem = data;
+                string parametersPart = data;
                 if (pos > 0)
                 {
-                    substitem = data.Substring(pos);
+                    parametersPart = data.Substring(pos);
                 }
-                dataItems = substitem.Split(',');
+                dataItems = parametersPart.Split(',');
                 for (int i = 0; i < dataItems.Length; i++)
                 {
                     dataItems[i] = dataItems[i].Trim();
@@ -299,11 +299,11 @@ namespace SydaLia.Protocols
                 {
                     try
                     {
-                        string str10 = dataItems[dataItems.Length - 1];
-                        str10 = str10.Replace(" OK\r\n", "");
-                        str10 = str10.Replace(" OK\r", "");
-                        str10 = str10.Replace(" OK", "");
-                        dataItems[dataItems.Length - 1] = str10;
+                        string lastItem = dataItems[dataItems.Length - 1];
+                        lastItem = lastItem.Replace(" OK\r\n", "");
+                        lastItem = lastItem.Replace(" OK\r", "");
+                        lastItem = lastItem.Replace(" OK", "");
+                        dataItems[dataItems.Length - 1] = lastItem;
                     }
                     catch { }
                 }

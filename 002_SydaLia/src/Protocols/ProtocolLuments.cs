@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 namespace SydaLia.Protocols
 {
     /// <summary>
-    /// P3000 implementation
+    /// PLumens implementation
     /// </summary>
     public class ProtocolLuments : Protocol
     {

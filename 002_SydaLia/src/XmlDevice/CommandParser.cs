@@ -72,12 +72,12 @@ namespace SydaLia.XmlDevice
 
                     data = data.Replace("\r", "");
                     string[] commands = data.Split(' ');
-                    int indeexOfParams = data.IndexOf(' ');
+                    int indexOfParams = data.IndexOf(' ');
                     string parameters = data;
 
-                    if (indeexOfParams > 0)
+                    if (indexOfParams > 0)
                     {
-                        parameters = data.Substring(indeexOfParams);
+                        parameters = data.Substring(indexOfParams);
                     }
 
                     string[] strParams = parameters.Split(',');
