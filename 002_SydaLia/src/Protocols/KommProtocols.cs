@@ -111,20 +111,8 @@ namespace SydaLia
         {
             //handler
             public delegate void dataReceivedHandler(string[] data, string type, int kid);
-            //handler object
-            private dataReceivedHandler dataReceivedHandlerObj;
             //handler event
-            public event dataReceivedHandler dataReceived
-            {
-                add
-                {
-                    this.dataReceivedHandlerObj += value;
-                }
-                remove
-                {
-                    this.dataReceivedHandlerObj -= value;
-                }
-            }
+            public event dataReceivedHandler dataReceived;
             private string _IDforRecieveDataHandler = "";
             //constructor
             public Protocol2000()
@@ -212,8 +200,8 @@ namespace SydaLia
 
                 kid = (int)data[3] - 128;
 
-                if (dataReceivedHandlerObj != null)
-                    dataReceivedHandlerObj(new string[] { "P2k" }, type, kid);
+                if (dataReceived != null)
+                    dataReceived(new string[] { "P2k" }, type, kid);
             }
 
             public override byte[] handshake()
@@ -248,20 +236,8 @@ namespace SydaLia
 
             //handler
             public delegate void dataReceivedHandler(XmlDeviceInfoFile.P3001.Command cmd);
-            //handler object
-            private dataReceivedHandler dataReceivedHandlerObj;
             //handler event
-            public event dataReceivedHandler dataReceived
-            {
-                add
-                {
-                    this.dataReceivedHandlerObj += value;
-                }
-                remove
-                {
-                    this.dataReceivedHandlerObj -= value;
-                }
-            }
+            public event dataReceivedHandler dataReceived;
 
             private string _IDforRecieveDataHandler = "";
             //constructor
@@ -352,8 +328,8 @@ namespace SydaLia
                 if ((cmd != null) && (cmd.SpecialCommandType == XmlDeviceInfoFile.P3001.Command.SpecialCommands.HANDSHAKE))
                     handShakeReceived = true;
 
-                if ((cmd != null) && (dataReceivedHandlerObj != null))
-                    dataReceivedHandlerObj(cmd);
+                if ((cmd != null) && (dataReceived != null))
+                    dataReceived(cmd);
             }
 
             public override void parseData(ref byte[] data)
