@@ -8,6 +8,7 @@ namespace FC10EthControlApplication.Tests
     public class StandIn : IDisposable
     {
         private readonly Process process;
+        private readonly System.Threading.AutoResetEvent answered = new System.Threading.AutoResetEvent(false);
 
         public StandIn(string arguments)
         {
@@ -25,14 +26,21 @@ namespace FC10EthControlApplication.Tests
             }
             if (line == null)
                 throw new InvalidOperationException("the stand-in did not start: " + arguments + "\n" + process.StandardError.ReadToEnd());
-            new System.Threading.Thread(() => process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
+            new System.Threading.Thread(() =>
+            {
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                    if (line.EndsWith(" stopped answering") || line.EndsWith(" answers again"))
+                        answered.Set();
+            }) { IsBackground = true }.Start();
         }
 
         // "stop IP" or "start IP"
         public void Say(string line)
         {
+            answered.Reset();
             process.StandardInput.WriteLine(line);
             process.StandardInput.Flush();
+            answered.WaitOne(5000); // the unit is stopped or started once the stand-in says so
         }
 
         public void Dispose()
